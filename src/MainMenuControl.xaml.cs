@@ -15,6 +15,7 @@ namespace Boxball
         private void MainMenuControl_Loaded(object sender, RoutedEventArgs e)
         {
             ShowMainMenuStoryboard.Completed+=new EventHandler(ShowMainMenuStoryboard_Completed);
+            ShowMainMenuStoryboard.Begin();
         }
 
         /// <summary>

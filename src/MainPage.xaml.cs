@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
+using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Boxball.CodeBase;
 using Boxball.StatisticsService;
@@ -157,12 +158,30 @@ namespace Boxball
                     if (ballElement != null)
                     {
                         ballElement.SetToDefault();
+                        ballElement.MouseLeftButtonDown += new MouseButtonEventHandler(Ball_MouseLeftButtonDown);
                         gameBalls.Add(ballElement);
                     }
                     gameObjects.Add(physicalElement);
                     this.physicsSimulator.Add(physicalElement.Body);
                     this.physicsSimulator.Add(physicalElement.BodyGeometry);
                     physicalElement.Update();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A click on a ball that shows its star takes the bonus: the points for a click go to every
+        /// score on the page.
+        /// </summary>
+        private void Ball_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Ball ball = (Ball)sender;
+            if (ball.Bonus)
+            {
+                ball.Bonus = false;
+                foreach (IScoreable scoreable in this.MainLayoutRoot.Children.OfType<IScoreable>())
+                {
+                    scoreable.Score += FPSControl.PointsForClick;
                 }
             }
         }

@@ -50,11 +50,12 @@ namespace Boxball
         }
 
         /// <summary>
-        /// isMute true means unmute. Only MediaElements that are direct children of a parent Canvas
-        /// are affected; MainMedia sits inside this control's own Grid.
+        /// isMute true means unmute. MainMedia is affected, and so are the MediaElements that are
+        /// direct children of a parent Canvas.
         /// </summary>
         private void SoundChecker(bool isMute)
         {
+            MainMedia.IsMuted = !isMute;
             Canvas parentCanvas = this.Parent as Canvas;
             if (parentCanvas != null)
             {
