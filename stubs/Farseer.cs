@@ -161,7 +161,9 @@ namespace FarseerGames.FarseerPhysics.Collisions
             float least = float.MaxValue;
             foreach (Vector2 axis in axes)
             {
-                float overlap = Math.Min(Max(mine, axis), Max(others, axis)) - Math.Max(Min(mine, axis), Min(others, axis));
+                (float Min, float Max) a = Project(mine, axis);
+                (float Min, float Max) b = Project(others, axis);
+                float overlap = Math.Min(a.Max, b.Max) - Math.Max(a.Min, b.Min);
                 if (overlap <= 0f)
                 {
                     return false;
@@ -193,26 +195,19 @@ namespace FarseerGames.FarseerPhysics.Collisions
             return corners;
         }
 
-        private static float Min(Vector2[] shape, Vector2 axis)
+        /// <summary>
+        /// The shadow of a shape on an axis.
+        /// </summary>
+        private static (float Min, float Max) Project(Vector2[] shape, Vector2 axis)
         {
-            float min = float.MaxValue;
+            (float Min, float Max) shadow = (float.MaxValue, float.MinValue);
             foreach (Vector2 corner in shape)
             {
-                min = Math.Min(min, corner.Dot(axis));
+                float along = corner.Dot(axis);
+                shadow = (Math.Min(shadow.Min, along), Math.Max(shadow.Max, along));
             }
 
-            return min;
-        }
-
-        private static float Max(Vector2[] shape, Vector2 axis)
-        {
-            float max = float.MinValue;
-            foreach (Vector2 corner in shape)
-            {
-                max = Math.Max(max, corner.Dot(axis));
-            }
-
-            return max;
+            return shadow;
         }
     }
 }
