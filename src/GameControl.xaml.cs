@@ -87,9 +87,12 @@ namespace Boxball
         void StatisticsClient_GetBestResultsBoundaryCompleted(object sender, GetBestResultsBoundaryCompletedEventArgs e)
         {
             // Result is read as [0] = lowest stored best score and [1] = highest, shown as the
-            // best result.
-            GameScoreControl.BestResult = e.Result[1];
-            minBestResult = e.Result[0];
+            // best result. A failed call has no Result: the best results stay as they were.
+            if (e.Error == null)
+            {
+                GameScoreControl.BestResult = e.Result[1];
+                minBestResult = e.Result[0];
+            }
         }
 
         private void ScoreUp(object sender, ScoreUpEventArgs e)

@@ -98,6 +98,7 @@ namespace Boxball
             ScoreUpStatus.CurrentScoreProgress = 0f;
             ScoreUpStatus.Score = 0;
             _gameTimeCounter = 1;
+            _bonusCounter = 0;
             HealthStatus.CurrentHealthLevel = 1f;
             CurrentLevelTextBlock.Text = string.Format("Level: {0}", _gameTimeCounter.ToString());
             GameSound.SoundCheckBox.IsChecked = true;
@@ -125,8 +126,8 @@ namespace Boxball
                     ball.SetToDefault();
                 }
             }
-            // This handler is added on every game, so after several games it runs several times
-            // per reply.
+            // Removed first, so that one handler runs per reply however many games are played.
+            GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryCompleted -= new EventHandler<GetBestResultsBoundaryCompletedEventArgs>(StatisticsClient_GetBestResultsBoundaryCompleted);
             GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryCompleted += new EventHandler<GetBestResultsBoundaryCompletedEventArgs>(StatisticsClient_GetBestResultsBoundaryCompleted);
             GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryAsync("dg_Boxball2");
             // Health must be reset before the loop starts, or the stop check would end the new
@@ -138,8 +139,12 @@ namespace Boxball
 
         void StatisticsClient_GetBestResultsBoundaryCompleted(object sender, GetBestResultsBoundaryCompletedEventArgs e)
         {
-            GameScoreControl.BestResult = e.Result[1];
-            minBestResult = e.Result[0];
+            // A failed call has no Result: the best results stay as they were.
+            if (e.Error == null)
+            {
+                GameScoreControl.BestResult = e.Result[1];
+                minBestResult = e.Result[0];
+            }
         }
 
         private void ScoreUp(object sender, ScoreUpEventArgs e)

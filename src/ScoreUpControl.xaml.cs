@@ -24,6 +24,13 @@ namespace Boxball
             {
                 score = value;
 
+                // Progress counts from a score set below the last bonus, as when a new game starts
+                // from 0.
+                if (score < lastScore)
+                {
+                    lastScore = score;
+                }
+
                 // Every 1000 points fill the bar: going from 2000 to 2500 after a bonus at 2000
                 // gives 0.5.
                 float newProgress = (float)(score - lastScore) / (float)1000;
@@ -32,11 +39,10 @@ namespace Boxball
                 {
                     // Reset to zero, and lastScore moves to the current score.
                     CurrentScoreProgress = 0;
-                    lastScore = score;
 
-                    // Division comes first and lastScore already equals score, so the bonus is
-                    // score - score/5. For 1000 that is 800.
-                    ScoreUpEventArgs e = new ScoreUpEventArgs(score - lastScore / 5);
+                    // The bonus is a fifth of the gain since the last bonus: 1000 points give 200.
+                    ScoreUpEventArgs e = new ScoreUpEventArgs((score - lastScore) / 5);
+                    lastScore = score;
                     OnScoreUp(e);
 
                     ScoreUpStoryboard.Begin();

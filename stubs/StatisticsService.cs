@@ -4,6 +4,7 @@
 // dispatcher, as a real reply would.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -16,6 +17,11 @@ namespace Boxball.StatisticsService
         private readonly List<(string Game, int Score)> results = new List<(string Game, int Score)>();
 
         public event EventHandler<GetBestResultsBoundaryCompletedEventArgs> GetBestResultsBoundaryCompleted;
+
+        /// <summary>
+        /// Set only by a test, as when the server can't be reached: the error each reply then carries.
+        /// </summary>
+        public Exception Failure { get; set; }
 
         public void IncGamePlaysAsync(string game)
         {
@@ -35,7 +41,7 @@ namespace Boxball.StatisticsService
             {
                 List<int> scores = this.results.Where(result => result.Game == game).Select(result => result.Score).DefaultIfEmpty().ToList();
                 Console.WriteLine("service: GetBestResultsBoundary({0})", game);
-                this.GetBestResultsBoundaryCompleted?.Invoke(this, new GetBestResultsBoundaryCompletedEventArgs(new[] { scores.Min(), scores.Max() }));
+                this.GetBestResultsBoundaryCompleted?.Invoke(this, new GetBestResultsBoundaryCompletedEventArgs(new[] { scores.Min(), scores.Max() }, this.Failure));
             });
         }
 
@@ -49,13 +55,26 @@ namespace Boxball.StatisticsService
         }
     }
 
-    public class GetBestResultsBoundaryCompletedEventArgs : EventArgs
+    /// <summary>
+    /// Result throws when the call failed, as a service reference's does; Error tells why.
+    /// </summary>
+    public class GetBestResultsBoundaryCompletedEventArgs : AsyncCompletedEventArgs
     {
-        internal GetBestResultsBoundaryCompletedEventArgs(int[] result)
+        private readonly int[] result;
+
+        internal GetBestResultsBoundaryCompletedEventArgs(int[] result, Exception error)
+            : base(error, false, null)
         {
-            this.Result = result;
+            this.result = result;
         }
 
-        public int[] Result { get; }
+        public int[] Result
+        {
+            get
+            {
+                this.RaiseExceptionIfNecessary();
+                return this.result;
+            }
+        }
     }
 }

@@ -106,6 +106,10 @@ public class GameTests
     [Fact]
     public void Levels_RiseEvery1000FramesWithABonusAndAStarAndTheGameEndsAtLevel15()
     {
+        // The frames of one game's level are not carried into the next.
+        this.Play();
+        Wait(500 * 15);
+        this.EndWith(0);
         this.Play();
         foreach (Ball enemy in this.Balls(ballRole.Enemy))
         {
@@ -177,7 +181,7 @@ public class GameTests
         this.page.ScoreUpStatus.Score = 990;
         friends[2].Bonus = true;
         Assert.True(PluginHost.Click(friends[2].Name));
-        Assert.Equal(points + (1050 - (1050 / 5)) + points, this.page.GameScoreControl.Score);
+        Assert.Equal(points + (1050 / 5) + points, this.page.GameScoreControl.Score);
         Assert.Equal(0f, this.page.ScoreUpStatus.CurrentScoreProgress);
 
         // Below 30 FPS a click earns nothing.
@@ -187,6 +191,15 @@ public class GameTests
         int total = this.page.GameScoreControl.Score;
         Assert.True(PluginHost.Click(friends[3].Name));
         Assert.Equal(total, this.page.GameScoreControl.Score);
+
+        // The next game fills the bar from 0 again.
+        this.EndWith(0);
+        this.Play();
+        this.page.LastFPS = 60;
+        Wait(15);
+        friends[0].Bonus = true;
+        Assert.True(PluginHost.Click(friends[0].Name));
+        Assert.Equal("6%", this.page.ScoreUpStatus.ScoreProgressTextBlock.Text);
     }
 
     [Fact]
@@ -201,6 +214,15 @@ public class GameTests
         this.Play();
         this.EndWith(500);
         Assert.Contains("SaveResult(500", this.output.ToString());
+
+        // A failed call leaves the best result as it was, with no error.
+        var script = new StringWriter();
+        Console.SetError(script);
+        GameStatisticsHelper.StatisticsClient.Failure = new TimeoutException();
+        this.Play();
+        Assert.Equal("The best result: 900", this.page.GameScoreControl.BestResutTextBlock.Text);
+        Wait(15);
+        Assert.Equal("", script.ToString());
     }
 
     [Fact]
