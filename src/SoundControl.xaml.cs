@@ -50,12 +50,12 @@ namespace Boxball
         }
 
         /// <summary>
-        /// isMute true means unmute. MainMedia is affected, and so are the MediaElements that are
-        /// direct children of a parent Canvas.
+        /// MainMedia is affected, and so are the MediaElements that are direct children of a parent
+        /// Canvas.
         /// </summary>
-        private void SoundChecker(bool isMute)
+        private void SoundChecker(bool isSoundOn)
         {
-            MainMedia.IsMuted = !isMute;
+            MainMedia.IsMuted = !isSoundOn;
             Canvas parentCanvas = this.Parent as Canvas;
             if (parentCanvas != null)
             {
@@ -64,12 +64,12 @@ namespace Boxball
                     MediaElement mediaElement = element as MediaElement;
                     if (mediaElement != null)
                     {
-                        if (isMute)
+                        if (isSoundOn)
                         {
                             mediaElement.IsMuted = false;
                             continue;
                         }
-                        if (!isMute)
+                        if (!isSoundOn)
                         {
                             mediaElement.IsMuted = true;
                             continue;
