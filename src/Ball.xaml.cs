@@ -159,21 +159,21 @@ namespace Boxball
 
         private Body CreateBody(float width, float height, float mass)
         {
-            Body rect = new Body();
-            rect.Mass = mass;
+            Body body = new Body();
+            body.Mass = mass;
             // Uses the box formula for a 50 by 50 square, not a disc of radius 25.
-            rect.MomentOfInertia = (mass * (width * width + height * height)) / 12f;
-            return rect;
+            body.MomentOfInertia = (mass * (width * width + height * height)) / 12f;
+            return body;
         }
 
         private Geom CreateGeometry(Body body, float radius)
         {
             // A 10-sided polygon approximates the radius-25 circle.
-            Vertices rectVertices = Vertices.CreateCircle(radius, 10);
-            Geom rectGeom = new Geom(body, rectVertices, Vector2.Zero, 0f, 3.8f);
+            Vertices circleVertices = Vertices.CreateCircle(radius, 10);
+            Geom circleGeom = new Geom(body, circleVertices, Vector2.Zero, 0f, 3.8f);
             // Restitution 1 keeps collisions from losing energy.
-            rectGeom.RestitutionCoefficient = 1f;
-            return rectGeom;
+            circleGeom.RestitutionCoefficient = 1f;
+            return circleGeom;
         }
 
         
