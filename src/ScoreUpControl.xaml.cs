@@ -33,7 +33,7 @@ namespace Boxball
 
                 // Every 1000 points fill the bar: going from 2000 to 2500 after a bonus at 2000
                 // gives 0.5.
-                float newProgress = (float)(score - lastScore) / (float)1000;
+                float newProgress = (float)(score - lastScore) / 1000;
 
                 if (newProgress >= 1)
                 {
@@ -49,7 +49,7 @@ namespace Boxball
                 }
                 else if ((newProgress - currentScoreProgress) * 100 >= 1)
                 {
-                    CurrentScoreProgress = (float)newProgress;
+                    CurrentScoreProgress = newProgress;
                 }
             }
         }
