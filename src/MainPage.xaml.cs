@@ -111,6 +111,7 @@ namespace Boxball
             if (this.gameLoop == null)
             {
                 ScoreUpStatus.ScoreUp += new EventHandler<ScoreUpEventArgs>(ScoreUp);
+                GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryCompleted += new EventHandler<GetBestResultsBoundaryCompletedEventArgs>(StatisticsClient_GetBestResultsBoundaryCompleted);
                 gameLoop = new Storyboard();
                 gameLoop.Completed += new EventHandler(gameLoop_Completed);
                 gameLoop.Duration = TimeSpan.FromMilliseconds(15);
@@ -126,9 +127,6 @@ namespace Boxball
                     ball.SetToDefault();
                 }
             }
-            // Removed first, so that one handler runs per reply however many games are played.
-            GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryCompleted -= new EventHandler<GetBestResultsBoundaryCompletedEventArgs>(StatisticsClient_GetBestResultsBoundaryCompleted);
-            GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryCompleted += new EventHandler<GetBestResultsBoundaryCompletedEventArgs>(StatisticsClient_GetBestResultsBoundaryCompleted);
             GameStatisticsHelper.StatisticsClient.GetBestResultsBoundaryAsync("dg_Boxball2");
             // Health must be reset before the loop starts, or the stop check would end the new
             // game at once.
